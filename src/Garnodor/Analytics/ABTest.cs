@@ -1,0 +1,94 @@
+using Garnodor.Editor;
+using UnityEngine;
+
+namespace Garnodor.Analytics
+{
+    [System.Serializable]
+    public class ABTest
+    {
+        public float Percent { get; set; }
+        public string Name { get; set; }
+        public int GroupCount { get; set; }
+
+        /// <summary>
+        /// Drawn once per instance and then reused, so IsInTest and GroupID agree for the object's
+        /// lifetime.
+        /// </summary>
+        private float RandomNumber
+        {
+            get
+            {
+                if (randomNumberCache > 0f)
+                    return (float)randomNumberCache;
+
+                // The lower bound of 0.1 keeps the value above zero, so the cache check treats it
+                // as already drawn.
+                randomNumberCache = Random.Range(0.1f, 100f);
+
+                return (float)randomNumberCache;
+            }
+        }
+
+        private float randomNumberCache;
+        private int customGroupID = -1;
+
+        public int CustomGroupID
+        {
+            get
+            {
+                if (customGroupID == -1)
+                    return -1;
+
+                return customGroupID;
+            }
+            set
+            {
+                customGroupID = value;
+            }
+        }
+
+        public int GroupID
+        {
+            get
+            {
+                // A custom group set to anything other than -1 overrides the random assignment.
+                if (CustomGroupID != -1)
+                    return CustomGroupID;
+
+                if (!IsInTest)
+                    return 1;
+
+                // Example: Percent 30 gives 3 slices; Percent 25 gives 4, reduced to 3 because 100
+                // divides exactly.
+                int dividedValue = (int)(100 / Percent);
+                if (100 % Percent < float.Epsilon)
+                    dividedValue -= 1;
+
+                for (int i = 1; i <= dividedValue; i++)
+                {
+                    // Slice i covers [(i-1)*Percent, i*Percent] and maps to group i+1, leaving
+                    // group 1 for players outside the test.
+                    if ((((i - 1) * Percent) <= RandomNumber) && (i * Percent) >= RandomNumber)
+                    {
+                        return i + 1;
+                    }
+                }
+
+
+                return 1;
+            }
+        }
+
+        public bool IsInTest
+        {
+            get
+            {
+                if (RandomNumber <= Percent)
+                    return true;
+                else
+                    return false;
+            }
+        }
+    }
+
+}

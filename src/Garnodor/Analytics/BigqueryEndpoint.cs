@@ -1,0 +1,306 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Garnodor.Analytics
+{
+	/// <summary>
+	/// Queues events in memory, persists them under "gg_an_el" and posts the whole queue as one
+	/// batch once pushInterval seconds have built up.
+	/// </summary>
+	public class BigqueryEndpoint : Endpoint
+	{
+		private const string API_ENDPOINT = "https://analytics.example/eventv";
+
+		private const int API_VERSION = 5;
+
+		private const string EVENT_LOG_FILE = "gg_an_el";
+
+		private static Dictionary<string, object> defaultParameters;
+
+		private static int androidVersion = -1;
+
+		private AndroidJavaClass analyticsClass;
+
+		/// <summary>
+		/// Static, so every instance shares one queue, while syncLock is per instance and only
+		/// guards access through the same instance.
+		/// </summary>
+		private static List<string> eventLog = new List<string>();
+
+		private readonly object syncLock = new object();
+
+		private float initialPushInterval = 15f;
+
+		private bool isRequestRunning = false;
+
+		private float lastPush = 0f;
+
+		/// <summary>
+		/// Starts at 0, so the first batch goes out on the first Update with events queued;
+		/// pushInterval becomes initialPushInterval only after a success.
+		/// </summary>
+		private float pushInterval;
+		
+		private Dictionary<StandardEventType, string> standardEventMapping = new Dictionary<StandardEventType, string>
+		{
+			{
+				StandardEventType.UNKNOWN,
+				"Unknown"
+			},
+			{
+				StandardEventType.TUTORIAL_BEGIN,
+				"Tutorial_Achievement"
+			},
+			{
+				StandardEventType.TUTORIAL_END,
+				"Tutorial_Achievement"
+			},
+			{
+				StandardEventType.ALL_TUTORIAL_END,
+				"All_Tutorial_Achievement"
+			},
+			{
+				StandardEventType.AD_NETWORK_REQUEST,
+				"Ad_network_request_Event"
+			},
+			{
+				StandardEventType.AD_NETWORK_RESPONSE,
+				"Ad_network_response_Event"
+			},
+			{
+				StandardEventType.CUSTOM,
+				"Custom"
+			}
+		};
+
+		public EndpointType GetLoggerType()
+		{
+			return EndpointType.BIGQUERY;
+		}
+
+		public void Init()
+		{
+			defaultParameters = GetDefaultParameters();
+			LoadEventLog();
+		}
+
+		public void Save()
+		{
+			SaveEventLog();
+		}
+
+		public void LogStandardEvent(StandardEventType eventType, Dictionary<string, object> parameters)
+		{
+			if (!standardEventMapping.ContainsKey(eventType))
+			{
+				return;
+			}
+			string eventName = standardEventMapping[eventType];
+			// The event is stored as a JSON string, so a later mutation of parameters does not
+			// change it.
+			lock (syncLock)
+			{
+				JSONObject jSONObject = new JSONObject();
+				jSONObject.AddField("event_type", eventName);
+				AddValuesFromDictionaryToJsonObject(jSONObject, defaultParameters);
+				AddValuesFromDictionaryToJsonObject(jSONObject, parameters);
+				eventLog.Add(jSONObject.ToString());
+			}
+		}
+
+		public void LogCustomEvent(string eventName, Dictionary<string, object> parameters)
+		{
+			lock (syncLock)
+			{
+				JSONObject jSONObject = new JSONObject();
+				jSONObject.AddField("event_type", eventName);
+				AddValuesFromDictionaryToJsonObject(jSONObject, defaultParameters);
+				AddValuesFromDictionaryToJsonObject(jSONObject, parameters);
+				eventLog.Add(jSONObject.ToString());
+			}
+		}
+
+		public void Update(float deltaTime)
+		{
+			// The flag is read outside the lock and cleared by the coroutine, so only one upload
+			// runs at a time.
+			if (isRequestRunning)
+			{
+				return;
+			}
+			lock (syncLock)
+			{
+				lastPush = lastPush + deltaTime;
+				// Nothing is sent on an empty queue, and lastPush keeps growing until an event
+				// arrives, so that event is sent on the next frame.
+				if (lastPush >= pushInterval && eventLog.Count > 0)
+				{
+					isRequestRunning = true;
+					lastPush = 0f;
+					CoroutineManager.GetInstance().StartCoroutine(APIRequest());
+				}
+			}
+		}
+
+		private Dictionary<string, object> GetDefaultParameters()
+		{
+			return null;
+		}
+
+		private static int GetAndroidVersion()
+		{
+			if (androidVersion == -1)
+			{
+				AndroidJavaClass androidJavaClass = new AndroidJavaClass("android.os.Build$VERSION");
+				androidVersion = androidJavaClass.GetStatic<int>("SDK_INT");
+			}
+			return androidVersion;
+		}
+
+		private static void AddValuesFromDictionaryToJsonObject(JSONObject jSONObject, Dictionary<string, object> parameters)
+		{
+			if (parameters == null)
+			{
+				return;
+			}
+			foreach (string key in parameters.Keys)
+			{
+				// Enum values are sent as their integer; any other value must be a string, or the
+				// cast throws and the event is not queued.
+				if (parameters[key].GetType().BaseType == typeof(Enum))
+				{
+					int val = (int)parameters[key];
+					jSONObject.AddField(key, val);
+				}
+				else
+				{
+					jSONObject.AddField(key, (string)parameters[key]);
+				}
+			}
+		}
+		private void SaveEventLog()
+		{
+			lock (syncLock)
+			{
+				JSONObject jSONObject = new JSONObject();
+				foreach (string item in eventLog)
+				{
+					jSONObject.Add(new JSONObject(item));
+				}
+				GGSecurePrefs.SetString("gg_an_el", jSONObject.ToString());
+			}
+		}
+
+		private void LoadEventLog()
+		{
+			lock (syncLock)
+			{
+				// An empty value means nothing is stored, and the queue is left as it was.
+				string @string = GGSecurePrefs.GetString("gg_an_el", "");
+				if (!string.IsNullOrEmpty(@string))
+				{
+					JSONObject jSONObject = new JSONObject(@string);
+					// Stored events are appended, so calling this twice queues each stored event
+					// twice.
+					foreach (JSONObject item in jSONObject.list)
+					{
+						eventLog.Add(item.ToString());
+					}
+				}
+			}
+		}
+
+		private IEnumerator APIRequest()
+		{
+			JSONObject jSONObject;
+			// The batch is a snapshot; events logged during the upload stay queued but are cleared
+			// by HandleRequestSuccess without being sent.
+			lock (syncLock)
+			{
+				jSONObject = new JSONObject();
+				foreach (string item in eventLog)
+				{
+					JSONObject json = new JSONObject(item);
+					jSONObject.Add(json);
+				}
+			}
+			byte[] bytes = new byte[0];
+			if (jSONObject != null)
+			{
+				JSONObject jSONObject2 = new JSONObject();
+				jSONObject2.AddField("format", "json");
+				jSONObject2.AddField("api_version", 5);
+				// The batch date is the UTC send date, not the date each event was logged.
+				jSONObject2.AddField("date", System.DateTime.UtcNow.ToString("yyyy-MM-dd"));
+				jSONObject2.AddField("api_key", "YOUR_API_KEY");
+				jSONObject2.AddField("game_key", DeviceManager.GetInstance().GetBundleId());
+				jSONObject2.AddField("platform", DeviceManager.GetInstance().GetPlatform());
+				jSONObject2.AddField("events", jSONObject);
+				bytes = System.Text.Encoding.UTF8.GetBytes(jSONObject2.ToString());
+			}
+			// Post with a content type is swapped for a raw upload handler so the body is exact
+			// UTF-8 JSON.
+			using (UnityWebRequest req = UnityWebRequest.Post("https://analytics.example/eventv", "application/json"))
+			{
+				req.uploadHandler = new UploadHandlerRaw(bytes);
+				req.downloadHandler = new DownloadHandlerBuffer();
+				yield return req.SendWebRequest();
+				if (req.result == UnityWebRequest.Result.ConnectionError)
+				{
+					Debug.Log("BQ Network Error: " + req.error);
+					HandleRequestFailure(0L, "");
+				}
+				else if (req.result == UnityWebRequest.Result.ProtocolError)
+				{
+					string res = req.downloadHandler.text;
+					long code = req.responseCode;
+					if (code == 401)
+					{
+						Debug.Log("BQ 401 Error: " + res);
+						HandleRequestFailure(code, res);
+					}
+					else if (code >= 400 && code < 500)
+					{
+						Debug.Log("BQ 4xx Error: " + res);
+						HandleRequestFailure(code, res);
+					}
+					else if (code >= 500)
+					{
+						HandleRequestFailure(code, res);
+					}
+				}
+				else
+				{
+					HandleRequestSuccess();
+				}
+			}
+		}
+
+		private void HandleRequestSuccess()
+		{
+			isRequestRunning = false;
+			lock (syncLock)
+			{
+				pushInterval = initialPushInterval;
+				eventLog.Clear();
+				SaveEventLog();
+			}
+		}
+
+		private void HandleRequestFailure(long httpCode, string response)
+		{
+			isRequestRunning = false;
+			lock (syncLock)
+			{
+				if (eventLog.Count > 400)
+				{
+					eventLog.Clear();
+					SaveEventLog();
+				}
+			}
+		}
+	}
+}
