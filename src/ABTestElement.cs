@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Il2CppDummyDll;
 
@@ -22,4 +23,6 @@ public struct ABTestElement
 	[Token(Token = "0x400001B")]
 	[FieldOffset(Offset = "0x8")]
 	public int GroupCount;
+
+	public List<ABTestGroupInfo> ABTestGroupInfoList;
 }

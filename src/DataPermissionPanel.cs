@@ -52,7 +52,7 @@ public partial class DataPermissionPanel : MonoBehaviour
 
         for (int i = 0; i < garnodorSettings.ABTestElements.Count; i++)
         {
-            if (garnodorSettings.ABTestElements[i].ABTestName == abTestInfo.Name)
+            if (garnodorSettings.ABTestElements[i].Name == abTestInfo.Name)
             {
                 for (int j = 0; j < garnodorSettings.ABTestElements[i].ABTestGroupInfoList.Count; j++)
                 {
@@ -236,8 +236,8 @@ public partial class DataPermissionPanel : MonoBehaviour
 
     private void Page3AcceptOrAskAgain()
     {
-        if (!AnalyticsManager.Instance.IsInitialized)
-            AnalyticsManager.Instance.Initialize();
+        if (Analytics.instance == null)
+            Analytics.Init();
 
         CheckConsent();
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Garnodor.Editor;
 using UnityEngine;
 
@@ -9,6 +10,7 @@ namespace Garnodor.Analytics
         public float Percent { get; set; }
         public string Name { get; set; }
         public int GroupCount { get; set; }
+        public List<ABTestGroupInfo> Groups { get; set; }
 
         /// <summary>
         /// Drawn once per instance and then reused, so IsInTest and GroupID agree for the object's
@@ -32,7 +34,7 @@ namespace Garnodor.Analytics
         private float randomNumberCache;
         private int customGroupID = -1;
 
-        public int CustomGroupID
+        public int SelectedGroup
         {
             get
             {
@@ -52,8 +54,8 @@ namespace Garnodor.Analytics
             get
             {
                 // A custom group set to anything other than -1 overrides the random assignment.
-                if (CustomGroupID != -1)
-                    return CustomGroupID;
+                if (SelectedGroup != -1)
+                    return SelectedGroup;
 
                 if (!IsInTest)
                     return 1;

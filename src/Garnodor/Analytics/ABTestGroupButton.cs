@@ -21,6 +21,11 @@ namespace Garnodor.Analytics
 
         private void Start()
         {
+            GetComponent<Button>().onClick.AddListener(OnButtonClicked);
+            // The list element raises the reset, and the buttons raise the click, under the test's name.
+            EventHub.GetInstance().RegisterListener("ABTestGroupReset" + Name, RefreshButtonColor);
+            EventHub.GetInstance().RegisterListener("ABTestButtonClicked" + Name, RefreshButtonColor);
+
             GetComponentInChildren<Text>().text = $"{Name} {GroupId}";
 
             RefreshButtonColor();
@@ -52,7 +57,8 @@ namespace Garnodor.Analytics
 
         private void OnDestroy()
         {
-            EventHub.GetInstance().UnregisterListener("ABTestGroupReset", RefreshButtonColor);
+            EventHub.GetInstance().UnregisterListener("ABTestGroupReset" + Name, RefreshButtonColor);
+            EventHub.GetInstance().UnregisterListener("ABTestButtonClicked" + Name, RefreshButtonColor);
         }
 
         private void OnButtonClicked()

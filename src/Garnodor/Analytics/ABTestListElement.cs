@@ -47,7 +47,7 @@ namespace Garnodor.Analytics
         public void SetText()
         {
             string groupIdValue = string.Join(",", this.abTest.Groups.ConvertAll(
-                group => group.Group
+                group => group.ABTestGroupID
             ));
             
             // A SelectedGroup of -1 means no group chosen; e.g. "Shop not selected available:

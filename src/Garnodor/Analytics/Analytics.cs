@@ -16,7 +16,7 @@ namespace Garnodor.Analytics
 
         internal static Analytics instance = null;
         
-        private static List<Endpoint> loggers;
+        private static List<GarnodorAnalytics> loggers;
 
         private static List<ABTest> ABTests;
         
@@ -39,6 +39,13 @@ namespace Garnodor.Analytics
         {
             settings = Garnodor.Editor.GarnodorSettings.Load();
 
+            if (instance == null)
+            {
+                GameObject analyticsObject = new GameObject("Analytics");
+                DontDestroyOnLoad(analyticsObject);
+                instance = analyticsObject.AddComponent<Analytics>();
+            }
+
             FixCultureInfo();
 
 #if UNITY_EDITOR
@@ -54,7 +61,7 @@ namespace Garnodor.Analytics
 
             bool enableStartTime = true;
 
-            loggers = new List<Endpoint>();
+            loggers = new List<GarnodorAnalytics>();
             
             if (settings.networks.Contains(AnalyticsNetwork.garnodor))
             {
@@ -71,6 +78,15 @@ namespace Garnodor.Analytics
 
         private static void CreateAbTests()
         {
+            // The settings give each test's share as a fraction; ABTest takes a percentage.
+            ABTests = settings.ABTestElements.ConvertAll(element => new ABTest
+            {
+                Name = element.Name,
+                Percent = element.Percent * 100f,
+                GroupCount = element.GroupCount,
+                Groups = element.ABTestGroupInfoList
+            });
+
             (PlayerPrefs.HasKey("UserID") ? (Action)(() =>
             {
                 GetABTests().ForEach(delegate(ABTest abTest)
@@ -84,8 +100,9 @@ namespace Garnodor.Analytics
                 {
                     abTest.SelectedGroup = abTest.Groups[
                         isConsentGranted ? 1 : 0
-                    ].Group;
+                    ].ABTestGroupID;
                 });
+                PlayerPrefs.SetString("UserID", Guid.NewGuid().ToString());
             })();
         }
 
@@ -121,6 +138,7 @@ namespace Garnodor.Analytics
             Adjust.onCreate(adjpConfig2);
 
             Analytics.LogInstall();
+            LogSessionStart();
         }
 
         private static void attributionChangedDelegate(AdjustAttribution adjustAttribution)
@@ -160,7 +178,7 @@ namespace Garnodor.Analytics
                                 // Callback may return a null ID. In this scenario just fallback and give control to analytics framework.
                                 AdvertisingIDReceived?.Invoke(advertisingId);
 
-                                foreach (Endpoint logger in loggers)
+                                foreach (GarnodorAnalytics logger in loggers)
                                 {
                                     logger.SetAdvertisingId(advertisingId);
                                 }
@@ -198,7 +216,7 @@ namespace Garnodor.Analytics
 
         public static string GetMaxVariable(string key, string defaultValue)
         {
-            return null;
+            return MaxSdk.VariableService.GetString(key, defaultValue);
         }
 
         public static List<ABTest> GetABTests()
@@ -239,8 +257,8 @@ namespace Garnodor.Analytics
         public static void LogAdDisplayed(AdType adType, string source)
         {
             var parameters = new Dictionary<string, object>();
-            parameters[StandardEventParameterType.AD_TYPE] = adType.Stringify();
-            parameters[StandardEventParameterType.SOURCE] = source;
+            parameters[AnalyticsReservedFields.AD_TYPE] = adType.Stringify();
+            parameters[AnalyticsReservedFields.AD_SOURCE] = source;
 
             LogStandardEvent(StandardEventType.AD_DISPLAYED, parameters);
         }
@@ -248,9 +266,9 @@ namespace Garnodor.Analytics
         public static void LogAdStarted(AdType adType, string source, string network = "applovin")
         {
             var parameters = new Dictionary<string, object>();
-            parameters[StandardEventParameterType.AD_TYPE] = adType.Stringify();
-            parameters[StandardEventParameterType.NETWORK] = network;
-            parameters[StandardEventParameterType.SOURCE] = source;
+            parameters[AnalyticsReservedFields.AD_TYPE] = adType.Stringify();
+            parameters[AnalyticsReservedFields.AD_NETWORK] = network;
+            parameters[AnalyticsReservedFields.AD_SOURCE] = source;
 
             LogStandardEvent(StandardEventType.AD_STARTED, parameters);
         }
@@ -258,9 +276,9 @@ namespace Garnodor.Analytics
         public static void LogAdWillDisplay(AdType adType, string source, string network = "applovin")
         {
             var parameters = new Dictionary<string, object>();
-            parameters[StandardEventParameterType.AD_TYPE] = adType.Stringify();
-            parameters[StandardEventParameterType.NETWORK] = network;
-            parameters[StandardEventParameterType.SOURCE] = source;
+            parameters[AnalyticsReservedFields.AD_TYPE] = adType.Stringify();
+            parameters[AnalyticsReservedFields.AD_NETWORK] = network;
+            parameters[AnalyticsReservedFields.AD_SOURCE] = source;
 
             LogStandardEvent(StandardEventType.AD_WILL_DISPLAY, parameters);
         }
@@ -342,6 +360,15 @@ namespace Garnodor.Analytics
             parameters["firstTimePlay"] = (Convert.ToInt32(levelID) > SaveManager.data.maxUnlockedLevelId ? 1 : 0);
 
             LogEvent("level_started", parameters);
+        }
+
+        private static void LogCustomLevelEvent(EndpointType endpointType, string levelID, int seconds)
+        {
+            var parameters = new Dictionary<string, object>();
+            parameters[AnalyticsReservedFields.LEVEL_ID] = levelID;
+            parameters[AnalyticsReservedFields.LEVEL_DURATION] = seconds;
+
+            LogCustomEvent(endpointType, "level_" + levelID, parameters);
         }
 
         private static void LogInstall()
@@ -485,9 +512,9 @@ namespace Garnodor.Analytics
 
             if (settings.networks.Contains(AnalyticsNetwork.garnodor))
             {
-                void SendEvent(Endpoint logger) => logger.SendStandardEvent((EndpointType)settings.garnodorEnvironment, eventType, parameters);
+                void SendEvent(GarnodorAnalytics logger) => logger.SendStandardEvent((EndpointType)settings.garnodorEnvironment, eventType, parameters);
 
-                foreach (Endpoint logger in loggers) SendEvent(logger);
+                foreach (GarnodorAnalytics logger in loggers) SendEvent(logger);
             }
         }
         
@@ -505,7 +532,7 @@ namespace Garnodor.Analytics
 
             if (settings.networks.Contains(AnalyticsNetwork.garnodor))
             {
-                void SendEvent(Endpoint logger) => logger.SendCustomEvent(endpointType, eventName, parameters);
+                void SendEvent(GarnodorAnalytics logger) => logger.SendCustomEvent(endpointType, eventName, parameters);
 
                 foreach (var logger in loggers) SendEvent(logger);
             }
@@ -590,7 +617,7 @@ namespace Garnodor.Analytics
         {
             if (GarnodorSettings.Load().networks.Contains(AnalyticsNetwork.garnodor))
             {
-                foreach (Endpoint logger in loggers)
+                foreach (GarnodorAnalytics logger in loggers)
                 {
                     logger.Update();
                 }
@@ -657,7 +684,7 @@ namespace Garnodor.Analytics
             // This ID is used for init session
             SESSION_ID = Guid.NewGuid().ToString();
 
-            loggers = new List<Endpoint>();
+            loggers = new List<GarnodorAnalytics>();
             ABTests = new List<ABTest>();
             
             SetReservedKeywords();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Garnodor.Editor;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -73,6 +74,18 @@ namespace Garnodor.Analytics
 			{
 				StandardEventType.CUSTOM,
 				"Custom"
+			},
+			{
+				StandardEventType.AD_DISPLAYED,
+				"Ad_displayed_Event"
+			},
+			{
+				StandardEventType.AD_STARTED,
+				"Ad_started_Event"
+			},
+			{
+				StandardEventType.AD_WILL_DISPLAY,
+				"Ad_will_display_Event"
 			}
 		};
 
@@ -147,7 +160,15 @@ namespace Garnodor.Analytics
 
 		private Dictionary<string, object> GetDefaultParameters()
 		{
-			return null;
+			return new Dictionary<string, object>
+			{
+				{ AnalyticsReservedFields.APP_IDENTIFIER, DeviceManager.GetInstance().GetBundleId() },
+				{ AnalyticsReservedFields.OPERATING_SYSTEM, DeviceManager.GetInstance().GetPlatform() },
+				{ AnalyticsReservedFields.APP_VERSION, DeviceManager.GetInstance().GetBundleVersion() },
+				{ AnalyticsReservedFields.OS_VERSION, SystemInfo.operatingSystem },
+				{ AnalyticsReservedFields.DEVICE_MODEL, SystemInfo.deviceModel },
+				{ AnalyticsReservedFields.UDID, SystemInfo.deviceUniqueIdentifier }
+			};
 		}
 
 		private static int GetAndroidVersion()
@@ -168,16 +189,25 @@ namespace Garnodor.Analytics
 			}
 			foreach (string key in parameters.Keys)
 			{
-				// Enum values are sent as their integer; any other value must be a string, or the
-				// cast throws and the event is not queued.
-				if (parameters[key].GetType().BaseType == typeof(Enum))
+				// Enum values are sent as their integer, strings and nulls as they are, and other
+				// values (numbers) as their JSON.
+				object value = parameters[key];
+				if (value != null && value.GetType().BaseType == typeof(Enum))
 				{
-					int val = (int)parameters[key];
+					int val = (int)value;
 					jSONObject.AddField(key, val);
+				}
+				else if (value is bool flag)
+				{
+					jSONObject.AddField(key, flag);
+				}
+				else if (value == null || value is string)
+				{
+					jSONObject.AddField(key, (string)value);
 				}
 				else
 				{
-					jSONObject.AddField(key, (string)parameters[key]);
+					jSONObject.AddField(key, new JSONObject(JsonUtility.ToJson(value)));
 				}
 			}
 		}
@@ -243,7 +273,7 @@ namespace Garnodor.Analytics
 			}
 			// Post with a content type is swapped for a raw upload handler so the body is exact
 			// UTF-8 JSON.
-			using (UnityWebRequest req = UnityWebRequest.Post("https://analytics.example/eventv", "application/json"))
+			using (UnityWebRequest req = UnityWebRequest.Post(GarnodorSettings.Load().BigqueryAPIURL, "application/json"))
 			{
 				req.uploadHandler = new UploadHandlerRaw(bytes);
 				req.downloadHandler = new DownloadHandlerBuffer();

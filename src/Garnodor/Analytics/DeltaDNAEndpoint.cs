@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
+using Garnodor.Editor;
 using UnityEngine;
 using UnityEngine.iOS;
 using UnityEngine.Networking;
@@ -49,7 +50,7 @@ namespace Garnodor.Analytics
 				"Unknown"
 			},
 			{
-				StandardEventType.LEVEL_START,
+				StandardEventType.LevelStarted,
 				"levelStartEvent"
 			},
 			{
@@ -81,7 +82,7 @@ namespace Garnodor.Analytics
 				"adStarted"
 			},
 			{
-				StandardEventType.AD_VIDEO_COMPLETED,
+				StandardEventType.AdCompleted,
 				"adCompleted"
 			},
 			{
@@ -99,6 +100,18 @@ namespace Garnodor.Analytics
 			{
 				StandardEventType.CUSTOM,
 				"Custom"
+			},
+			{
+				StandardEventType.AD_DISPLAYED,
+				"adDisplayed"
+			},
+			{
+				StandardEventType.AD_STARTED,
+				"adStart"
+			},
+			{
+				StandardEventType.AD_WILL_DISPLAY,
+				"adWillDisplay"
 			}
 		};
 
@@ -110,6 +123,7 @@ namespace Garnodor.Analytics
 		public void Init()
 		{
 			apiEndpoint = GetAPIEndpoint();
+			userId = PlayerPrefs.GetString("UserID", "");
 			LoadEventLog();
 		}
 
@@ -120,7 +134,7 @@ namespace Garnodor.Analytics
 
 		private string GetAPIEndpoint()
 		{
-			return null;
+			return GarnodorSettings.Load().DeltaDNAAPIURL;
 		}
 
 		public void LogStandardEvent(StandardEventType eventType, Dictionary<string, object> parameters)
@@ -151,16 +165,19 @@ namespace Garnodor.Analytics
 				case StandardEventType.APP_START:
 					SetupInstallEvent(jSONObject2, parameters);
 					break;
-				case StandardEventType.ATTRIBUTION_EVENT:
+				case StandardEventType.Attribution:
 					SetupAttributionEvent(jSONObject, jSONObject2, parameters);
 					break;
 				case StandardEventType.AD_VIDEO_STARTED:
+				case StandardEventType.AD_DISPLAYED:
+				case StandardEventType.AD_STARTED:
+				case StandardEventType.AD_WILL_DISPLAY:
 					SetupAdStartedEvent(jSONObject, jSONObject2, parameters);
 					break;
-				case StandardEventType.AD_VIDEO_COMPLETED:
+				case StandardEventType.AdCompleted:
 					SetupAdCompletedEvent(jSONObject, jSONObject2, parameters);
 					break;
-				case StandardEventType.LEVEL_START:
+				case StandardEventType.LevelStarted:
 				case StandardEventType.LEVEL_STOP:
 					SetupLevelEvent(jSONObject, jSONObject2, parameters);
 					break;
@@ -321,12 +338,7 @@ namespace Garnodor.Analytics
 
 		public string GetPlatform()
 		{
-			RuntimePlatform platform = Application.platform;
-			if (platform == RuntimePlatform.IPhonePlayer)
-			{
-				return "ios";
-			}
-			return "android";
+			return DeviceManager.GetInstance().GetPlatform();
 		}
 
 		public string GetDeviceType()
@@ -349,8 +361,7 @@ namespace Garnodor.Analytics
 				break;
 			case RuntimePlatform.Android:
 				text = "Android";
-				// Over 7 inches counts as a tablet; a NaN diagonal fails the comparison and gives
-				// "Android_Phone".
+				// Over 7 inches counts as a tablet.
 				if (DeviceDiagonalSizeInInches() > 7f)
 				{
 					text += "_Tablet";
@@ -366,7 +377,7 @@ namespace Garnodor.Analytics
 
 		public static float DeviceDiagonalSizeInInches()
 		{
-			return float.NaN;
+			return Mathf.Sqrt((float)Screen.width * Screen.width + (float)Screen.height * Screen.height) / Screen.dpi;
 		}
 
 		public void Update(float deltaTime)
@@ -439,9 +450,10 @@ namespace Garnodor.Analytics
 				jSONObject.AddField("eventList", jsonEvents);
 				bytes = Encoding.UTF8.GetBytes(jSONObject.ToString());
 			}
-			string domainKey = "YOUR_DOMAIN_KEY";
-			string userID = "YOUR_USER_ID";
-			string url = "https://collect.example/collect/api";
+			GarnodorSettings settings = GarnodorSettings.Load();
+			string domainKey = Debug.isDebugBuild ? settings.DeltaDNADevKey : settings.DeltaDNALiveKey;
+			string userID = userId;
+			string url = apiEndpoint;
 			string version = "15";
 			// Bulk URL pattern: url/version/15/bulkevents/domainKey/userID.
 			string url2 = string.Concat(url, "/version/", version, "/bulkevents/", domainKey, "/", userID);

@@ -13,18 +13,21 @@ namespace Garnodor.Analytics
 		[Address(RVA = "0x43D224", Offset = "0x43D224", VA = "0x43D224")]
 		public JSONBool(bool aData)
 		{
+			m_Data = aData;
 		}
 
 		[Token(Token = "0x6000154")]
 		[Address(RVA = "0x4436E4", Offset = "0x4436E4", VA = "0x4436E4")]
 		public JSONBool(string aData)
 		{
+			Value = aData;
 		}
 
 		[Token(Token = "0x6000155")]
 		[Address(RVA = "0x44377C", Offset = "0x44377C", VA = "0x44377C", Slot = "27")]
 		internal override void WriteToStringBuilder(StringBuilder aSB, int aIndent, int aIndentInc, JSONTextMode aMode)
 		{
+			aSB.Append(m_Data ? "true" : "false");
 		}
 
 		/// <summary>
@@ -35,16 +38,19 @@ namespace Garnodor.Analytics
 		[Address(RVA = "0x443808", Offset = "0x443808", VA = "0x443808", Slot = "0")]
 		public override bool Equals(object obj)
 		{
-			bool result = default(bool);
-			return result;
+			if (obj is bool)
+			{
+				return m_Data == (bool)obj;
+			}
+			JSONBool jSONBool = obj as JSONBool;
+			return jSONBool != null && jSONBool.m_Data == m_Data;
 		}
 
 		[Token(Token = "0x6000157")]
 		[Address(RVA = "0x443898", Offset = "0x443898", VA = "0x443898", Slot = "2")]
 		public override int GetHashCode()
 		{
-			int result = default(int);
-			return result;
+			return m_Data.GetHashCode();
 		}
 
 		/// <summary>
@@ -57,8 +63,7 @@ namespace Garnodor.Analytics
 			[Address(RVA = "0x4435FC", Offset = "0x4435FC", VA = "0x4435FC", Slot = "4")]
 			get
 			{
-				JSONNodeType result = default(JSONNodeType);
-				return result;
+				return JSONNodeType.Boolean;
 			}
 		}
 
@@ -69,8 +74,7 @@ namespace Garnodor.Analytics
 			[Address(RVA = "0x443604", Offset = "0x443604", VA = "0x443604", Slot = "14")]
 			get
 			{
-				bool result = default(bool);
-				return result;
+				return true;
 			}
 		}
 
@@ -78,8 +82,7 @@ namespace Garnodor.Analytics
 		[Address(RVA = "0x44360C", Offset = "0x44360C", VA = "0x44360C", Slot = "28")]
 		public override JSONNode.Enumerator GetEnumerator()
 		{
-			JSONNode.Enumerator result = default(JSONNode.Enumerator);
-			return result;
+			return default(JSONNode.Enumerator);
 		}
 
 		[Token(Token = "0x1700003A")]
@@ -89,12 +92,17 @@ namespace Garnodor.Analytics
 			[Address(RVA = "0x443628", Offset = "0x443628", VA = "0x443628", Slot = "9")]
 			get
 			{
-				return null;
+				return m_Data ? "true" : "false";
 			}
 			[Token(Token = "0x6000150")]
 			[Address(RVA = "0x443634", Offset = "0x443634", VA = "0x443634", Slot = "10")]
 			set
 			{
+				bool result;
+				if (bool.TryParse(value, out result))
+				{
+					m_Data = result;
+				}
 			}
 		}
 
@@ -108,13 +116,13 @@ namespace Garnodor.Analytics
 			[Address(RVA = "0x4436D4", Offset = "0x4436D4", VA = "0x4436D4", Slot = "35")]
 			get
 			{
-				bool result = default(bool);
-				return result;
+				return m_Data;
 			}
 			[Token(Token = "0x6000152")]
 			[Address(RVA = "0x4436DC", Offset = "0x4436DC", VA = "0x4436DC", Slot = "36")]
 			set
 			{
+				m_Data = value;
 			}
 		}
 

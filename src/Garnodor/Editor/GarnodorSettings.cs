@@ -46,6 +46,16 @@ namespace Garnodor.Editor
         public string DeltaDNADevKey;
         public string DeltaDNALiveKey;
         public string DeltaDNAAPIURL;
+        public string BigqueryAPIURL;
+
+        public GarnodorEnvironment garnodorEnvironment;
+        public List<AnalyticsNetwork> networks;
+        public AdjustSecrets adjustSecrets;
+        public double adjustStartDelay;
+        public bool adjustEnabled;
+        public string adjustEventBufferingEnabled;
+        public bool collectAdvertisingIdentifierAfterAnalyticsConsent;
+        public bool analyticsEnabled;
 
         public List<AdjustTokenInfo> ClickInterstitialEventsiOS;
         public List<AdjustTokenInfo> WatchInterstitialEventsiOS;
@@ -62,6 +72,22 @@ namespace Garnodor.Editor
         public List<AdjustTokenInfo> RetentionEventsAndroid;
 
         public const string GarnodorSettingsPath = "GarnodorSettings.asset";
+
+        /// <summary>
+        /// The settings asset "GarnodorSettings" from Resources; every caller gets the same object.
+        /// </summary>
+        public static GarnodorSettings Load()
+        {
+            return (GarnodorSettings)Resources.Load("GarnodorSettings");
+        }
+
+#if UNITY_EDITOR
+        public void Save()
+        {
+            EditorUtility.SetDirty(this);
+            AssetDatabase.SaveAssets();
+        }
+#endif
 
         #region Editor Logic
         void Reset()

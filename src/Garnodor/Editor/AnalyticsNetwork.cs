@@ -1,0 +1,8 @@
+namespace Garnodor.Editor
+{
+    public enum AnalyticsNetwork
+    {
+        garnodor,
+        adjust
+    }
+}

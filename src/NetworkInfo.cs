@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class NetworkInfo
+{
+    public string NetworkName;
+    public string NetworkURL;
+}
