@@ -44,6 +44,11 @@ namespace Garnodor.Analytics
 		/// pushInterval becomes initialPushInterval only after a success.
 		/// </summary>
 		private float pushInterval;
+
+		/// <summary>
+		/// How many events, from the front of the queue, the running upload sends.
+		/// </summary>
+		private int sentCount;
 		
 		private Dictionary<StandardEventType, string> standardEventMapping = new Dictionary<StandardEventType, string>
 		{
@@ -246,8 +251,8 @@ namespace Garnodor.Analytics
 		private IEnumerator APIRequest()
 		{
 			JSONObject jSONObject;
-			// The batch is a snapshot; events logged during the upload stay queued but are cleared
-			// by HandleRequestSuccess without being sent.
+			// The batch is a snapshot; events logged during the upload stay queued for the next
+			// batch, since HandleRequestSuccess removes only the events it sent.
 			lock (syncLock)
 			{
 				jSONObject = new JSONObject();
@@ -256,6 +261,7 @@ namespace Garnodor.Analytics
 					JSONObject json = new JSONObject(item);
 					jSONObject.Add(json);
 				}
+				sentCount = eventLog.Count;
 			}
 			byte[] bytes = new byte[0];
 			if (jSONObject != null)
@@ -315,7 +321,7 @@ namespace Garnodor.Analytics
 			lock (syncLock)
 			{
 				pushInterval = initialPushInterval;
-				eventLog.Clear();
+				eventLog.RemoveRange(0, sentCount);
 				SaveEventLog();
 			}
 		}

@@ -33,6 +33,11 @@ namespace Garnodor.Analytics
 
 		private float pushInterval;
 
+		/// <summary>
+		/// How many events, from the front of the queue, the running upload sends.
+		/// </summary>
+		private int sentCount;
+
 		private string userId;
 
 		private Dictionary<StandardEventType, string> standardEventMapping = new Dictionary<StandardEventType, string>
@@ -442,6 +447,7 @@ namespace Garnodor.Analytics
 					JSONObject json = new JSONObject(item);
 					jsonEvents.Add(json);
 				}
+				sentCount = eventLog.Count;
 			}
 			byte[] bytes = new byte[0];
 			if (jsonEvents != null)
@@ -497,7 +503,7 @@ namespace Garnodor.Analytics
 			lock (syncLock)
 			{
 				pushInterval = initialPushInterval;
-				eventLog.Clear();
+				eventLog.RemoveRange(0, sentCount);
 				SaveEventLog();
 			}
 		}

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
@@ -119,14 +118,6 @@ namespace Garnodor.Analytics
 
 		internal void AddNode(string key, JSONNode node)
 		{
-			if (key == null)
-			{
-				throw new ArgumentNullException("key");
-			}
-			if (type != JSONNodeType.Object)
-			{
-				throw new InvalidOperationException("AddField needs an object node, not " + type);
-			}
 			keys.Add(key);
 			list.Add(node ?? new JSONObject(JSONNodeType.NullValue, null));
 		}
@@ -136,10 +127,6 @@ namespace Garnodor.Analytics
 			if (type == JSONNodeType.Object && keys.Count == 0)
 			{
 				type = JSONNodeType.Array;
-			}
-			if (type != JSONNodeType.Array)
-			{
-				throw new InvalidOperationException("Add needs an array or an empty object, not " + type);
 			}
 			list.Add(node ?? new JSONObject(JSONNodeType.NullValue, null));
 		}
