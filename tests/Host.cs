@@ -20,10 +20,10 @@ static class Host
 {
     public static Collector Collector;
 
-    public static GarnodorSettings NewRun(MaxSdkBase.ConsentDialogState consent = MaxSdkBase.ConsentDialogState.DoesNotApply)
+    public static GarnodorSettings NewRun(MaxSdkBase.ConsentDialogState consent = MaxSdkBase.ConsentDialogState.DoesNotApply, bool keepPlayerPrefs = false)
     {
         Engine.Reset();
-        PlayerPrefs.DeleteAll();
+        if (!keepPlayerPrefs) PlayerPrefs.DeleteAll();
         MaxSdk.Reset();
         MaxSdk.ConsentState = consent;
         Adjust.trackedEvents.Clear();
