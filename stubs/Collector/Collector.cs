@@ -46,16 +46,19 @@ public class Collector : IDisposable
     {
         while (listener.IsListening)
         {
-            HttpListenerContext context;
-            try { context = listener.GetContext(); }
+            // A request cut off by Dispose ends the loop instead of the process.
+            try
+            {
+                HttpListenerContext context = listener.GetContext();
+                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                (int status, string answer) = Handle(context.Request.Url.AbsolutePath, body);
+                byte[] bytes = Encoding.UTF8.GetBytes(answer);
+                context.Response.StatusCode = status;
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
             catch (Exception) { return; }
-            string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-            (int status, string answer) = Handle(context.Request.Url.AbsolutePath, body);
-            byte[] bytes = Encoding.UTF8.GetBytes(answer);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
         }
     }
 
