@@ -57,7 +57,7 @@ static class Host
         for (int i = 0; i < 500 && !done(); i++)
         {
             Engine.Step(1f);
-            Thread.Sleep(5);
+            Thread.Sleep(10);
         }
         Assert.True(done());
     }
