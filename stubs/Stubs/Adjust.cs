@@ -8,7 +8,7 @@ using com.adjust.sdk.purchase;
 namespace com.adjust.sdk
 {
     public enum AdjustEnvironment { Sandbox, Production }
-    public enum AdjustLogLevel { Verbose, Debug, Info, Warn, Error, Assert, Suppress }
+    public enum AdjustLogLevel { Verbose, Info, Error }
 
     public class AdjustEvent
     {
