@@ -109,7 +109,7 @@ public class GarnodorAdManager : MonoBehaviour
 
     private bool isRewardGranted;
 
-    private static bool IsIPhone => Application.platform == RuntimePlatform.IPhonePlayer;
+    private static bool IsIPhone => DeviceManager.GetInstance().GetPlatform() == "ios";
 
     private static void CheckAndCreateInstance()
     {

@@ -130,17 +130,9 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal Task task;
         internal UnityWebRequest request;
 
-        public override bool isDone
-        {
-            get
-            {
-                if (task.IsCompleted && request.result == UnityWebRequest.Result.InProgress) request.Complete();
-                return task.IsCompleted;
-            }
-        }
+        public override bool isDone => request.IsDone();
     }
 
     public class UnityWebRequest : IDisposable
@@ -166,7 +158,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             sending = Send();
-            return new UnityWebRequestAsyncOperation { task = sending, request = this };
+            return new UnityWebRequestAsyncOperation { request = this };
         }
 
         private async Task<(HttpResponseMessage, string)> Send()
@@ -175,18 +167,21 @@ namespace UnityEngine.Networking
             return (response, await response.Content.ReadAsStringAsync());
         }
 
-        internal void Complete()
+        /// <summary>Whether the post has finished; its outcome is taken over on the first call after it has.</summary>
+        internal bool IsDone()
         {
+            if (!sending.IsCompleted || result != Result.InProgress) return sending.IsCompleted;
             if (sending.IsFaulted)
             {
                 result = Result.ConnectionError;
                 error = sending.Exception.InnerException.Message;
-                return;
+                return true;
             }
             responseCode = (long)sending.Result.response.StatusCode;
             if (downloadHandler != null) downloadHandler.text = sending.Result.body;
             result = responseCode >= 400 ? Result.ProtocolError : Result.Success;
             if (result == Result.ProtocolError) error = "HTTP/1.1 " + responseCode;
+            return true;
         }
 
         public void Dispose() { }

@@ -58,7 +58,7 @@ namespace Garnodor.Analytics
             if (endpointType == EndpointType.ADJUST)
             {
                 // A revenue event; its token depends on the store.
-                string token = Application.platform == RuntimePlatform.IPhonePlayer ? settings.AdjustIOSPurchaseEventToken : settings.AdjustAndroidPurchaseEventToken;
+                string token = DeviceManager.GetInstance().GetPlatform() == "ios" ? settings.AdjustIOSPurchaseEventToken : settings.AdjustAndroidPurchaseEventToken;
                 AdjustEvent adjustEvent = new AdjustEvent(token);
                 adjustEvent.setRevenue(Convert.ToDouble(parameters[AnalyticsReservedFields.PRICE]), (string)parameters[AnalyticsReservedFields.CURRENCY]);
                 Adjust.trackEvent(adjustEvent);
