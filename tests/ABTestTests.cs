@@ -15,6 +15,12 @@ public class ABTestTests
         Assert.Equal(1, Analytics.GetGroupForABTest("AdNetworks"));
         Assert.True(Guid.TryParse(PlayerPrefs.GetString("UserID"), out _));
 
+        Host.NewRun(keepPlayerPrefs: true);
+        Random.InitState(1); // draws 24.9: inside the test's 50 percent
+        Host.Start();
+
+        Assert.Equal(1, Analytics.GetGroupForABTest("AdNetworks"));
+
         Host.NewRun();
         PlayerPrefs.SetInt("AnalyticsConsent", 2);
         Host.Start();

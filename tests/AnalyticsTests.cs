@@ -156,7 +156,12 @@ public class AnalyticsTests
         Host.StepUntil(() => Host.Queue<DeltaDNAEndpoint>().Count == 1);
 
         Assert.Contains("kept", Host.Queue<DeltaDNAEndpoint>()[0]);
-        Assert.True(Host.Has("deltadna", "kept"));
+        Assert.Empty(Host.Collector.Events);
+
+        endpoint.Update(1f);
+        Host.StepUntil(() => Host.Queue<DeltaDNAEndpoint>().Count == 0);
+
+        Assert.Equal("kept", (string)Host.Collector.Events.Single().body["eventName"]);
         Assert.Equal($"/collect/api/version/15/bulkevents/{(Debug.isDebugBuild ? "dev-key" : "live-key")}/", Host.Collector.Events[0].path);
     }
 

@@ -1,7 +1,8 @@
 // Stand-in for the two analytics servers: a small HTTP server on 127.0.0.1 that takes the batch
-// posts of both endpoints ({"events": [...]} and deltaDNA's {"eventList": [...]}), keeps the events
-// it accepts, and answers 400 with a per-event "responses" list when it refuses deltaDNA events
-// that lack eventName or eventTimestamp. Run it with a port, or start it in-process.
+// posts of both endpoints ({"events": [...]} and deltaDNA's {"eventList": [...]}) and keeps their
+// events. A deltaDNA batch with events that lack eventName or eventTimestamp is refused whole: it
+// keeps none of it and answers 400 with a per-event "responses" list, the refused events coded
+// "400". Run it with a port, or start it in-process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,11 +74,11 @@ public class Collector : IDisposable
             foreach (JsonObject item in eventList.OfType<JsonObject>())
             {
                 bool valid = item["eventName"] != null && item["eventTimestamp"] != null;
-                if (valid) Keep("deltadna", path, item);
                 responses.Add(new JsonObject { ["code"] = valid ? "200" : "400" });
             }
             if (responses.Any(r => (string)r["code"] == "400"))
                 return (400, new JsonObject { ["responses"] = responses }.ToJsonString());
+            foreach (JsonObject item in eventList.OfType<JsonObject>()) Keep("deltadna", path, item);
             return (200, "{}");
         }
         if (batch?["events"] is JsonArray bigqueryEvents)

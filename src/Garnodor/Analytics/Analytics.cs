@@ -101,6 +101,7 @@ namespace Garnodor.Analytics
                     abTest.SelectedGroup = abTest.Groups[
                         isConsentGranted ? 1 : 0
                     ].ABTestGroupID;
+                    ABTestManager.Init(abTest);
                 });
                 PlayerPrefs.SetString("UserID", Guid.NewGuid().ToString());
             })();
