@@ -40,9 +40,7 @@ public partial class DataPermissionPanel : MonoBehaviour
     #region Unity LifeCycle
     public void Awake()
     {
-#if UNITY_EDITOR
         SetupNetworks();
-#endif
     }
 
     private void SetupNetworks()

@@ -13,6 +13,7 @@ public class ABTestTests
         Host.Start();
 
         Assert.Equal(1, Analytics.GetGroupForABTest("AdNetworks"));
+        Assert.Equal(-1, Analytics.GetGroupForABTest("Unknown"));
         Assert.True(Guid.TryParse(PlayerPrefs.GetString("UserID"), out _));
 
         Host.NewRun(keepPlayerPrefs: true);
@@ -49,20 +50,22 @@ public class ABTestTests
     }
 
     [Fact]
-    public void GroupID_InsideAndOutsideTheTestAndWithAPercentDividing100()
+    public void GroupID_InsideAndOutsideTheTestAndSplitOverTheTestGroups()
     {
-        ABTest Drawn(float percent, int seed)
+        ABTest Drawn(float percent, int groupCount, int seed)
         {
             Random.InitState(seed);
-            return new ABTest { Name = "Shop", Percent = percent };
+            return new ABTest { Name = "Shop", Percent = percent, GroupCount = groupCount };
         }
 
-        Assert.Equal(2, Drawn(30f, 3).GroupID); // 29.4 is in the first slice
-        Assert.False(Drawn(30f, 0).IsInTest);
-        Assert.Equal(1, Drawn(30f, 0).GroupID);
-        Assert.Equal(2, Drawn(25f, 1).GroupID); // 24.9
-        Assert.Equal(1, Drawn(25f, 3).GroupID);
-        ABTest chosen = Drawn(30f, 0);
+        Assert.Equal(2, Drawn(30f, 2, 3).GroupID); // 29.4 is in the test
+        Assert.False(Drawn(30f, 2, 0).IsInTest); // 72.7
+        Assert.Equal(1, Drawn(30f, 2, 0).GroupID);
+        Assert.Equal(1, Drawn(25f, 2, 3).GroupID);
+        Assert.Equal(2, Drawn(50f, 3, 1).GroupID); // 24.9: the first of two slices of 25
+        Assert.Equal(3, Drawn(50f, 3, 3).GroupID);
+        Assert.Equal(4, Drawn(30f, 4, 3).GroupID); // the last of three slices of 10
+        ABTest chosen = Drawn(30f, 2, 0);
         chosen.SelectedGroup = 4;
         Assert.Equal(4, chosen.GroupID);
     }
@@ -90,6 +93,12 @@ public class ABTestTests
 
         Analytics.HideABTestPanel();
         Assert.Null(GameObject.Find("GarnodorABTestPanel"));
+
+        Analytics.ShowABTestPanel();
+        Host.Steps(1);
+        GameObject.Find("GarnodorABTestPanel").transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(1, Analytics.GetGroupForABTest("AdNetworks"));
+        Assert.Equal("AdNetworks 2 available: 1,2", label.text); // the hidden panel's element no longer listens
     }
 
     [Fact]

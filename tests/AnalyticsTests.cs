@@ -18,6 +18,7 @@ public class AnalyticsTests
 
         var started = Host.Received("deltadna", "gameStarted");
         Assert.Equal("Android_Phone", (string)started["eventParams"]["hardwareType"]);
+        Assert.Matches("^[+-][0-9]{4}$", (string)started["eventParams"]["timezoneOffset"]);
         var attribution = Host.Received("bigquery", AnalyticsConstants.EVENT_ATTRIBUTION_RECEIVED);
         Assert.Equal("unity", (string)attribution["tracker_token"]);
         Assert.Equal("com.dalrito.rainbowmonsters", (string)attribution[AnalyticsReservedFields.APP_IDENTIFIER]);
@@ -163,6 +164,37 @@ public class AnalyticsTests
 
         Assert.Equal("kept", (string)Host.Collector.Events.Single().body["eventName"]);
         Assert.Equal($"/collect/api/version/15/bulkevents/{(Debug.isDebugBuild ? "dev-key" : "live-key")}/", Host.Collector.Events[0].path);
+    }
+
+    [Fact]
+    public void DeltaDna_AttributionEventIsQueuedWithItsProvider()
+    {
+        Host.NewRun();
+        new DeltaDNAEndpoint().LogStandardEvent(StandardEventType.Attribution, new Dictionary<string, object> { ["Provider"] = "adjust" });
+
+        Assert.Contains("\"provider\":\"adjust\"", Host.Queue<DeltaDNAEndpoint>().Single());
+    }
+
+    [Fact]
+    public void EventsLoggedDuringAnUploadStayQueuedForTheNextOne()
+    {
+        Host.NewRun();
+        var bigquery = new BigqueryEndpoint();
+        var deltaDna = new DeltaDNAEndpoint();
+        bigquery.Init();
+        deltaDna.Init();
+        bigquery.LogCustomEvent("sent", null);
+        deltaDna.LogCustomEvent("sent", null);
+
+        bigquery.Update(1f);
+        deltaDna.Update(1f);
+        bigquery.LogCustomEvent("later", null);
+        deltaDna.LogCustomEvent("later", null);
+        Host.StepUntil(() => Host.Queue<BigqueryEndpoint>().Count == 1 && Host.Queue<DeltaDNAEndpoint>().Count == 1);
+
+        Assert.Contains("later", Host.Queue<BigqueryEndpoint>()[0]);
+        Assert.Contains("later", Host.Queue<DeltaDNAEndpoint>()[0]);
+        Assert.Equal(2, Host.Collector.Events.Count);
     }
 
     [Fact]

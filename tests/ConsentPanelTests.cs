@@ -69,7 +69,6 @@ public class ConsentPanelTests
         Assert.Equal(2, PlayerPrefs.GetInt("AnalyticsConsent"));
     }
 
-#if UNITY_EDITOR
     [Fact]
     public void NetworkRowsShowTheNetworksOfThePlayersGroupAndALinkOpensItsUrl()
     {
@@ -83,5 +82,4 @@ public class ConsentPanelTests
         rows.GetChild(1).GetChild(1).GetComponent<OpenHyperlinks>().OnPointerClick(null);
         Assert.Equal(new[] { "https://www.adjust.com/terms/privacy-policy/" }, Application.openedURLs);
     }
-#endif
 }

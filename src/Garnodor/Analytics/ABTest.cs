@@ -60,17 +60,16 @@ namespace Garnodor.Analytics
                 if (!IsInTest)
                     return 1;
 
-                // Example: Percent 30 gives 3 slices; Percent 25 gives 4, reduced to 3 because 100
-                // divides exactly.
-                int dividedValue = (int)(100 / Percent);
-                if (100 % Percent < float.Epsilon)
-                    dividedValue -= 1;
+                // The players in the test are split evenly over groups 2..GroupCount. Example:
+                // Percent 30 with GroupCount 4 gives 3 slices of 10.
+                int dividedValue = GroupCount - 1;
+                float slice = Percent / dividedValue;
 
                 for (int i = 1; i <= dividedValue; i++)
                 {
-                    // Slice i covers [(i-1)*Percent, i*Percent] and maps to group i+1, leaving
+                    // Slice i covers [(i-1)*slice, i*slice] and maps to group i+1, leaving
                     // group 1 for players outside the test.
-                    if ((((i - 1) * Percent) <= RandomNumber) && (i * Percent) >= RandomNumber)
+                    if ((((i - 1) * slice) <= RandomNumber) && (i * slice) >= RandomNumber)
                     {
                         return i + 1;
                     }

@@ -14,6 +14,8 @@ namespace Garnodor.Analytics
 
         public void UpdateWithData(ABTest abTest)
         {
+            // A reused element first drops the listeners of the test it showed.
+            OnDestroy();
             this.abTest = abTest;
             
             this.Refresh();
@@ -22,6 +24,12 @@ namespace Garnodor.Analytics
             // The event name carries the test name, so only clicks on this test's buttons refresh
             // this element.
             EventHub.GetInstance().RegisterListener("ABTestButtonClicked" + this.abTest.Name, this.Refresh);
+        }
+
+        private void OnDestroy()
+        {
+            EventHub.GetInstance().UnregisterListener("ABTestClearCache", this.Refresh);
+            EventHub.GetInstance().UnregisterListener("ABTestButtonClicked" + this.abTest?.Name, this.Refresh);
         }
         
         public void OnResetButtonClicked()

@@ -200,6 +200,11 @@ namespace Garnodor.Analytics
 
                 Application.RequestAdvertisingIdentifierAsync(callback);
             }
+            else
+            {
+                foreach (GarnodorAnalytics logger in loggers) logger.SetAdvertisingId(Application.advertisingIdentifier);
+                settings.analyticsEnabled = true;
+            }
         }
 
         private static void FixCultureInfo()
@@ -212,7 +217,7 @@ namespace Garnodor.Analytics
         {
             return ABTests.Find(
                 (abTest) => abTest.Name == abTestName
-            ).SelectedGroup;
+            )?.SelectedGroup ?? -1;
         }
 
         public static string GetMaxVariable(string key, string defaultValue)

@@ -186,7 +186,7 @@ namespace Garnodor.Analytics
 			return androidVersion;
 		}
 
-		private static void AddValuesFromDictionaryToJsonObject(JSONObject jSONObject, Dictionary<string, object> parameters)
+		internal static void AddValuesFromDictionaryToJsonObject(JSONObject jSONObject, Dictionary<string, object> parameters)
 		{
 			if (parameters == null)
 			{
@@ -194,8 +194,8 @@ namespace Garnodor.Analytics
 			}
 			foreach (string key in parameters.Keys)
 			{
-				// Enum values are sent as their integer, strings and nulls as they are, and other
-				// values (numbers) as their JSON.
+				// Enum values are sent as their integer, strings and nulls as they are, numbers as
+				// JSON numbers (JsonUtility writes no primitive) and other values as their JSON.
 				object value = parameters[key];
 				if (value != null && value.GetType().BaseType == typeof(Enum))
 				{
@@ -209,6 +209,10 @@ namespace Garnodor.Analytics
 				else if (value == null || value is string)
 				{
 					jSONObject.AddField(key, (string)value);
+				}
+				else if (value.GetType().IsPrimitive)
+				{
+					jSONObject.AddField(key, new JSONObject(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
 				}
 				else
 				{

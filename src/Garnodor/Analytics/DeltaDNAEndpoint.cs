@@ -107,6 +107,10 @@ namespace Garnodor.Analytics
 				"Custom"
 			},
 			{
+				StandardEventType.Attribution,
+				"attribution"
+			},
+			{
 				StandardEventType.AD_DISPLAYED,
 				"adDisplayed"
 			},
@@ -272,7 +276,7 @@ namespace Garnodor.Analytics
 			// through ToString.
 			jsonEventParams.AddField("language", parameters["Language"].ToString());
 			jsonEventParams.AddField("country", parameters["Country"].ToString());
-			jsonEventParams.AddField("timezoneOoffset", parameters["Timezone"].ToString());
+			jsonEventParams.AddField("timezoneOffset", parameters["Timezone"].ToString());
 			jsonEventParams.AddField("sessionID", parameters["SessionID"].ToString());
 			if (parameters.ContainsKey("AdvertisingID"))
 			{
@@ -328,9 +332,10 @@ namespace Garnodor.Analytics
 				jSONObject.AddField("eventTimestamp", DateTime.UtcNow.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffZ+0000"));
 				if (parameters != null)
 				{
-					// The parameters are converted to JSON with JsonUtility.ToJson and added as
-					// eventParams.
-					JSONObject json2 = new JSONObject(JsonUtility.ToJson(parameters));
+					// The parameters are added field by field as eventParams, since JsonUtility
+					// writes no dictionary.
+					JSONObject json2 = new JSONObject();
+					BigqueryEndpoint.AddValuesFromDictionaryToJsonObject(json2, parameters);
 					jSONObject.AddField("eventParams", json2);
 				}
 				else
