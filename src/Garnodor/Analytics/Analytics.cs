@@ -202,6 +202,7 @@ namespace Garnodor.Analytics
             }
             else
             {
+                AdvertisingIDReceived?.Invoke(Application.advertisingIdentifier);
                 foreach (GarnodorAnalytics logger in loggers) logger.SetAdvertisingId(Application.advertisingIdentifier);
                 settings.analyticsEnabled = true;
             }
