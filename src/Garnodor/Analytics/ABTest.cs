@@ -21,13 +21,13 @@ namespace Garnodor.Analytics
             get
             {
                 if (randomNumberCache > 0f)
-                    return (float)randomNumberCache;
+                    return randomNumberCache;
 
                 // The lower bound of 0.1 keeps the value above zero, so the cache check treats it
                 // as already drawn.
                 randomNumberCache = Random.Range(0.1f, 100f);
 
-                return (float)randomNumberCache;
+                return randomNumberCache;
             }
         }
 

@@ -46,7 +46,7 @@ namespace Garnodor.Analytics
                 instance = analyticsObject.AddComponent<Analytics>();
             }
 
-            FixCultureInfo();
+            SetLogStackTraceType();
 
 #if UNITY_EDITOR
 
@@ -59,14 +59,12 @@ namespace Garnodor.Analytics
             
             CreateAbTests();
 
-            bool enableStartTime = true;
-
             loggers = new List<GarnodorAnalytics>();
             
             if (settings.networks.Contains(AnalyticsNetwork.garnodor))
             {
                 loggers.Add(new GarnodorAnalytics(
-                    settings, enableStartTime, SESSION_ID, ABTests
+                    settings, enableStartTime: true, SESSION_ID, ABTests
                 ));
             }
 
@@ -114,8 +112,7 @@ namespace Garnodor.Analytics
             adjpConfig.DelayStart = settings.adjustStartDelay;
             adjpConfig.SendInBackground = true;
             adjpConfig.DefaultTracker = "unity";
-            ADJPConfig adjpConfig2 = adjpConfig;
-            adjpConfig2.CustomEndpoint = (settings.adjustSecrets.useCustomEndpoint ? settings.adjustSecrets.endpointUrl : null);
+            adjpConfig.CustomEndpoint = (settings.adjustSecrets.useCustomEndpoint ? settings.adjustSecrets.endpointUrl : null);
             Adjust.setEnabled(settings.adjustEnabled);
             Adjust.addSessionCallbackParameter("sessionId", ABTestManager.GetAbTestKeyValue("UserID"));
             string showAttConsentTime = ABTestManager.GetAbTestKeyValue("ShowAttConsentTime");
@@ -132,11 +129,11 @@ namespace Garnodor.Analytics
             {
                 Adjust.setEventBufferingEnabled(false);
             }
-            Adjust.initSdkPurchase(adjpConfig2);
+            Adjust.initSdkPurchase(adjpConfig);
 
-            adjpConfig2.PSubscribeAttributionCallback(Analytics.attributionChangedDelegate);
+            adjpConfig.PSubscribeAttributionCallback(Analytics.attributionChangedDelegate);
 
-            Adjust.onCreate(adjpConfig2);
+            Adjust.onCreate(adjpConfig);
 
             Analytics.LogInstall();
             LogSessionStart();
@@ -208,7 +205,7 @@ namespace Garnodor.Analytics
             }
         }
 
-        private static void FixCultureInfo()
+        private static void SetLogStackTraceType()
         {
             Application.SetStackTraceLogType(LogType.Log, StackTraceLogType.None);
             Application.SetStackTraceLogType(LogType.Log, StackTraceLogType.Full);
@@ -380,9 +377,9 @@ namespace Garnodor.Analytics
 
         private static void LogInstall()
         {
-            bool flag = PlayerPrefs.GetInt("AnalyticsInstallLog", 0) == 0;
+            bool isFirstLaunch = PlayerPrefs.GetInt("AnalyticsInstallLog", 0) == 0;
 
-            if (flag && GarnodorSettings.Load().networks.Contains(AnalyticsNetwork.adjust))
+            if (isFirstLaunch && GarnodorSettings.Load().networks.Contains(AnalyticsNetwork.adjust))
             {
                 // Fires install event if this is the first this user is using the app
                 AdjustEvent adjustEvent = new AdjustEvent("YOUR_ADJUST_EVENT_TOKEN");
@@ -392,10 +389,10 @@ namespace Garnodor.Analytics
             }
             PlayerPrefs.SetInt("AnalyticsInstallLog", 1);
 
-            if (flag)
+            if (isFirstLaunch)
             {
-                PlayerPrefs.SetString("InstallDate", DateTime.Now.ToString("yyyy-MM-dd"));
-                PlayerPrefs.SetString("InstallTime", DateTime.Now.ToString("HH:mm:ss"));
+                PlayerPrefs.SetString(AnalyticsConstants.InstallDate, DateTime.Now.ToString("yyyy-MM-dd"));
+                PlayerPrefs.SetString(AnalyticsConstants.InstallTime, DateTime.Now.ToString("HH:mm:ss"));
             }
         }
         
@@ -513,7 +510,7 @@ namespace Garnodor.Analytics
         
         private static void LogStandardEvent(StandardEventType eventType, Dictionary<string, object> parameters = null)
         {
-            if (parameters == null) parameters = new global::System.Collections.Generic.Dictionary<string, object>();
+            if (parameters == null) parameters = new Dictionary<string, object>();
 
             parameters = RemoveReservedKeys(parameters);
 
@@ -527,7 +524,7 @@ namespace Garnodor.Analytics
         
         private static void LogCustomEvent(EndpointType endpointType, string eventName, Dictionary<string, object> parameters = null)
         {
-            if (parameters == null) parameters = new global::System.Collections.Generic.Dictionary<string, object>();
+            if (parameters == null) parameters = new Dictionary<string, object>();
             if (instance != null)
             {
                 parameters[AnalyticsConstants.MAX_UNLOCKED_STAGE_ID] = SaveManager.data.maxUnlockedStageId;
@@ -595,10 +592,10 @@ namespace Garnodor.Analytics
             DateTime result;
             try
             {
-                var str = PlayerPrefs.GetString(AnalyticsConstants.InstallDate, DateTime.Now.ToString("yyyy-MM-dd"));
-                var str2 = PlayerPrefs.GetString(AnalyticsConstants.InstallTime, DateTime.Now.ToString("HH:mm:ss"));
+                var installDate = PlayerPrefs.GetString(AnalyticsConstants.InstallDate, DateTime.Now.ToString("yyyy-MM-dd"));
+                var installTime = PlayerPrefs.GetString(AnalyticsConstants.InstallTime, DateTime.Now.ToString("HH:mm:ss"));
 
-                result = DateTime.Parse(str + " " + str2);
+                result = DateTime.Parse(installDate + " " + installTime);
             }
             catch (Exception ex)
             {
