@@ -121,11 +121,11 @@ namespace Garnodor.Analytics
 			// change it.
 			lock (syncLock)
 			{
-				JSONObject jSONObject = new JSONObject();
-				jSONObject.AddField("event_type", eventName);
-				AddValuesFromDictionaryToJsonObject(jSONObject, defaultParameters);
-				AddValuesFromDictionaryToJsonObject(jSONObject, parameters);
-				eventLog.Add(jSONObject.ToString());
+				JSONObject jsonEvent = new JSONObject();
+				jsonEvent.AddField("event_type", eventName);
+				AddValuesFromDictionaryToJsonObject(jsonEvent, defaultParameters);
+				AddValuesFromDictionaryToJsonObject(jsonEvent, parameters);
+				eventLog.Add(jsonEvent.ToString());
 			}
 		}
 
@@ -133,11 +133,11 @@ namespace Garnodor.Analytics
 		{
 			lock (syncLock)
 			{
-				JSONObject jSONObject = new JSONObject();
-				jSONObject.AddField("event_type", eventName);
-				AddValuesFromDictionaryToJsonObject(jSONObject, defaultParameters);
-				AddValuesFromDictionaryToJsonObject(jSONObject, parameters);
-				eventLog.Add(jSONObject.ToString());
+				JSONObject jsonEvent = new JSONObject();
+				jsonEvent.AddField("event_type", eventName);
+				AddValuesFromDictionaryToJsonObject(jsonEvent, defaultParameters);
+				AddValuesFromDictionaryToJsonObject(jsonEvent, parameters);
+				eventLog.Add(jsonEvent.ToString());
 			}
 		}
 
@@ -186,7 +186,7 @@ namespace Garnodor.Analytics
 			return androidVersion;
 		}
 
-		internal static void AddValuesFromDictionaryToJsonObject(JSONObject jSONObject, Dictionary<string, object> parameters)
+		internal static void AddValuesFromDictionaryToJsonObject(JSONObject jsonObject, Dictionary<string, object> parameters)
 		{
 			if (parameters == null)
 			{
@@ -199,24 +199,23 @@ namespace Garnodor.Analytics
 				object value = parameters[key];
 				if (value != null && value.GetType().BaseType == typeof(Enum))
 				{
-					int val = (int)value;
-					jSONObject.AddField(key, val);
+					jsonObject.AddField(key, (int)value);
 				}
-				else if (value is bool flag)
+				else if (value is bool boolValue)
 				{
-					jSONObject.AddField(key, flag);
+					jsonObject.AddField(key, boolValue);
 				}
 				else if (value == null || value is string)
 				{
-					jSONObject.AddField(key, (string)value);
+					jsonObject.AddField(key, (string)value);
 				}
 				else if (value.GetType().IsPrimitive)
 				{
-					jSONObject.AddField(key, new JSONObject(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
+					jsonObject.AddField(key, new JSONObject(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
 				}
 				else
 				{
-					jSONObject.AddField(key, new JSONObject(JsonUtility.ToJson(value)));
+					jsonObject.AddField(key, new JSONObject(JsonUtility.ToJson(value)));
 				}
 			}
 		}
@@ -224,12 +223,12 @@ namespace Garnodor.Analytics
 		{
 			lock (syncLock)
 			{
-				JSONObject jSONObject = new JSONObject();
+				JSONObject jsonEvents = new JSONObject();
 				foreach (string item in eventLog)
 				{
-					jSONObject.Add(new JSONObject(item));
+					jsonEvents.Add(new JSONObject(item));
 				}
-				GGSecurePrefs.SetString("gg_an_el", jSONObject.ToString());
+				GGSecurePrefs.SetString(EVENT_LOG_FILE, jsonEvents.ToString());
 			}
 		}
 
@@ -238,13 +237,13 @@ namespace Garnodor.Analytics
 			lock (syncLock)
 			{
 				// An empty value means nothing is stored, and the queue is left as it was.
-				string @string = GGSecurePrefs.GetString("gg_an_el", "");
-				if (!string.IsNullOrEmpty(@string))
+				string storedLog = GGSecurePrefs.GetString(EVENT_LOG_FILE, "");
+				if (!string.IsNullOrEmpty(storedLog))
 				{
-					JSONObject jSONObject = new JSONObject(@string);
+					JSONObject jsonEvents = new JSONObject(storedLog);
 					// Stored events are appended, so calling this twice queues each stored event
 					// twice.
-					foreach (JSONObject item in jSONObject.list)
+					foreach (JSONObject item in jsonEvents.list)
 					{
 						eventLog.Add(item.ToString());
 					}
@@ -254,32 +253,31 @@ namespace Garnodor.Analytics
 
 		private IEnumerator APIRequest()
 		{
-			JSONObject jSONObject;
+			JSONObject jsonEvents;
 			// The batch is a snapshot; events logged during the upload stay queued for the next
 			// batch, since HandleRequestSuccess removes only the events it sent.
 			lock (syncLock)
 			{
-				jSONObject = new JSONObject();
+				jsonEvents = new JSONObject();
 				foreach (string item in eventLog)
 				{
-					JSONObject json = new JSONObject(item);
-					jSONObject.Add(json);
+					jsonEvents.Add(new JSONObject(item));
 				}
 				sentCount = eventLog.Count;
 			}
 			byte[] bytes = new byte[0];
-			if (jSONObject != null)
+			if (jsonEvents != null)
 			{
-				JSONObject jSONObject2 = new JSONObject();
-				jSONObject2.AddField("format", "json");
-				jSONObject2.AddField("api_version", 5);
+				JSONObject jsonBatch = new JSONObject();
+				jsonBatch.AddField("format", "json");
+				jsonBatch.AddField("api_version", API_VERSION);
 				// The batch date is the UTC send date, not the date each event was logged.
-				jSONObject2.AddField("date", System.DateTime.UtcNow.ToString("yyyy-MM-dd"));
-				jSONObject2.AddField("api_key", "YOUR_API_KEY");
-				jSONObject2.AddField("game_key", DeviceManager.GetInstance().GetBundleId());
-				jSONObject2.AddField("platform", DeviceManager.GetInstance().GetPlatform());
-				jSONObject2.AddField("events", jSONObject);
-				bytes = System.Text.Encoding.UTF8.GetBytes(jSONObject2.ToString());
+				jsonBatch.AddField("date", System.DateTime.UtcNow.ToString("yyyy-MM-dd"));
+				jsonBatch.AddField("api_key", "YOUR_API_KEY");
+				jsonBatch.AddField("game_key", DeviceManager.GetInstance().GetBundleId());
+				jsonBatch.AddField("platform", DeviceManager.GetInstance().GetPlatform());
+				jsonBatch.AddField("events", jsonEvents);
+				bytes = System.Text.Encoding.UTF8.GetBytes(jsonBatch.ToString());
 			}
 			// Post with a content type is swapped for a raw upload handler so the body is exact
 			// UTF-8 JSON.

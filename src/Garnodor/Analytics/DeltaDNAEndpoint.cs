@@ -155,12 +155,12 @@ namespace Garnodor.Analytics
 			string eventName = standardEventMapping[eventType];
 			lock (syncLock)
 			{
-				JSONObject jSONObject = new JSONObject();
-				JSONObject jSONObject2 = new JSONObject();
-				jSONObject.AddField("eventName", eventName);
+				JSONObject jsonEvent = new JSONObject();
+				JSONObject jsonEventParams = new JSONObject();
+				jsonEvent.AddField("eventName", eventName);
 				// UTC timestamp with milliseconds, for example 2024-03-05T14:07:09.123Z+0000.
-				jSONObject.AddField("eventTimestamp", DateTime.UtcNow.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffZ+0000"));
-				jSONObject.AddField("eventParams", jSONObject2);
+				jsonEvent.AddField("eventTimestamp", DateTime.UtcNow.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffZ+0000"));
+				jsonEvent.AddField("eventParams", jsonEventParams);
 				// The three tutorial cases send only the name and timestamp with empty
 				// eventParams; unmapped types return before this point.
 				switch (eventType)
@@ -172,30 +172,30 @@ namespace Garnodor.Analytics
 				case StandardEventType.ALL_TUTORIAL_END:
 					break;
 				case StandardEventType.APP_START:
-					SetupInstallEvent(jSONObject2, parameters);
+					SetupInstallEvent(jsonEventParams, parameters);
 					break;
 				case StandardEventType.Attribution:
-					SetupAttributionEvent(jSONObject, jSONObject2, parameters);
+					SetupAttributionEvent(jsonEvent, jsonEventParams, parameters);
 					break;
 				case StandardEventType.AD_VIDEO_STARTED:
 				case StandardEventType.AD_DISPLAYED:
 				case StandardEventType.AD_STARTED:
 				case StandardEventType.AD_WILL_DISPLAY:
-					SetupAdStartedEvent(jSONObject, jSONObject2, parameters);
+					SetupAdStartedEvent(jsonEvent, jsonEventParams, parameters);
 					break;
 				case StandardEventType.AdCompleted:
-					SetupAdCompletedEvent(jSONObject, jSONObject2, parameters);
+					SetupAdCompletedEvent(jsonEvent, jsonEventParams, parameters);
 					break;
 				case StandardEventType.LevelStarted:
 				case StandardEventType.LEVEL_STOP:
-					SetupLevelEvent(jSONObject, jSONObject2, parameters);
+					SetupLevelEvent(jsonEvent, jsonEventParams, parameters);
 					break;
 				case StandardEventType.GAME_STARTED:
-					SetupSessionStartEvent(jSONObject2, parameters);
-					SetupHardwareInfoEvent(jSONObject2, parameters);
+					SetupSessionStartEvent(jsonEventParams, parameters);
+					SetupHardwareInfoEvent(jsonEventParams, parameters);
 					break;
 				}
-				eventLog.Add(jSONObject.ToString());
+				eventLog.Add(jsonEvent.ToString());
 			}
 		}
 
@@ -295,13 +295,12 @@ namespace Garnodor.Analytics
 			}
 			if (parameters.ContainsKey("Screen"))
 			{
-				string input = parameters["Screen"].ToString();
+				string screen = parameters["Screen"].ToString();
 				// The diagonal rounded to one decimal, for example 5.46 becomes 5.5.
-				string newValue = (Mathf.Round(DeviceDiagonalSizeInInches() * 10f) / 10f).ToString();
+				string diagonal = (Mathf.Round(DeviceDiagonalSizeInInches() * 10f) / 10f).ToString();
 				// Replaces every quoted decimal or integer in the Screen text, quotes included,
 				// with that rounded diagonal.
-				string text = Regex.Replace(input, "\"(\\d*\\.\\d+|\\d+)\\\"", newValue);
-				jsonEventParams.AddField("screen", text);
+				jsonEventParams.AddField("screen", Regex.Replace(screen, "\"(\\d*\\.\\d+|\\d+)\\\"", diagonal));
 			}
 		}
 
@@ -311,38 +310,37 @@ namespace Garnodor.Analytics
 			{
 				return "iOS";
 			}
-			string text = SystemInfo.operatingSystem;
+			string operatingSystem = SystemInfo.operatingSystem;
 			// Android reports more after " - "; only the part before it is kept, and the whole
 			// text if there is none.
-			int num = text.IndexOf(" - ");
-			if (num != -1)
+			int separatorIndex = operatingSystem.IndexOf(" - ");
+			if (separatorIndex != -1)
 			{
-				text = text.Substring(0, num);
+				operatingSystem = operatingSystem.Substring(0, separatorIndex);
 			}
-			return text;
+			return operatingSystem;
 		}
 
 		public void LogCustomEvent(string eventName, Dictionary<string, object> parameters)
 		{
 			lock (syncLock)
 			{
-				JSONObject jSONObject = new JSONObject();
-				JSONObject json = new JSONObject();
-				jSONObject.AddField("eventName", eventName);
-				jSONObject.AddField("eventTimestamp", DateTime.UtcNow.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffZ+0000"));
+				JSONObject jsonEvent = new JSONObject();
+				jsonEvent.AddField("eventName", eventName);
+				jsonEvent.AddField("eventTimestamp", DateTime.UtcNow.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffZ+0000"));
 				if (parameters != null)
 				{
 					// The parameters are added field by field as eventParams, since JsonUtility
 					// writes no dictionary.
-					JSONObject json2 = new JSONObject();
-					BigqueryEndpoint.AddValuesFromDictionaryToJsonObject(json2, parameters);
-					jSONObject.AddField("eventParams", json2);
+					JSONObject jsonEventParams = new JSONObject();
+					BigqueryEndpoint.AddValuesFromDictionaryToJsonObject(jsonEventParams, parameters);
+					jsonEvent.AddField("eventParams", jsonEventParams);
 				}
 				else
 				{
-					jSONObject.AddField("eventParams", json);
+					jsonEvent.AddField("eventParams", new JSONObject());
 				}
-				eventLog.Add(jSONObject.ToString());
+				eventLog.Add(jsonEvent.ToString());
 			}
 		}
 
@@ -355,34 +353,34 @@ namespace Garnodor.Analytics
 		{
 			// "_" is kept on platforms other than iOS and Android; an iOS device that is neither
 			// iPhone nor iPad is just "iOS".
-			string text = "_";
+			string deviceType = "_";
 			switch (Application.platform)
 			{
 			case RuntimePlatform.IPhonePlayer:
-				text = "iOS";
+				deviceType = "iOS";
 				if (Device.generation.ToString().Contains("iPhone"))
 				{
-					text += "_Phone";
+					deviceType += "_Phone";
 				}
 				else if (Device.generation.ToString().Contains("iPad"))
 				{
-					text += "_Tablet";
+					deviceType += "_Tablet";
 				}
 				break;
 			case RuntimePlatform.Android:
-				text = "Android";
+				deviceType = "Android";
 				// Over 7 inches counts as a tablet.
 				if (DeviceDiagonalSizeInInches() > 7f)
 				{
-					text += "_Tablet";
+					deviceType += "_Tablet";
 				}
 				else
 				{
-					text += "_Phone";
+					deviceType += "_Phone";
 				}
 				break;
 			}
-			return text;
+			return deviceType;
 		}
 
 		public static float DeviceDiagonalSizeInInches()
@@ -414,12 +412,12 @@ namespace Garnodor.Analytics
 		{
 			lock (syncLock)
 			{
-				JSONObject jSONObject = new JSONObject();
+				JSONObject jsonEvents = new JSONObject();
 				foreach (string item in eventLog)
 				{
-					jSONObject.Add(new JSONObject(item));
+					jsonEvents.Add(new JSONObject(item));
 				}
-				GGSecurePrefs.SetString("gg_an_dl", jSONObject.ToString());
+				GGSecurePrefs.SetString(EVENT_LOG_FILE, jsonEvents.ToString());
 			}
 		}
 
@@ -427,11 +425,11 @@ namespace Garnodor.Analytics
 		{
 			lock (syncLock)
 			{
-				string @string = GGSecurePrefs.GetString("gg_an_dl", "");
-				if (!string.IsNullOrEmpty(@string))
+				string storedLog = GGSecurePrefs.GetString(EVENT_LOG_FILE, "");
+				if (!string.IsNullOrEmpty(storedLog))
 				{
-					JSONObject jSONObject = new JSONObject(@string);
-					foreach (JSONObject item in jSONObject.list)
+					JSONObject jsonEvents = new JSONObject(storedLog);
+					foreach (JSONObject item in jsonEvents.list)
 					{
 						eventLog.Add(item.ToString());
 					}
@@ -449,26 +447,23 @@ namespace Garnodor.Analytics
 				jsonEvents = new JSONObject();
 				foreach (string item in eventLog)
 				{
-					JSONObject json = new JSONObject(item);
-					jsonEvents.Add(json);
+					jsonEvents.Add(new JSONObject(item));
 				}
 				sentCount = eventLog.Count;
 			}
 			byte[] bytes = new byte[0];
 			if (jsonEvents != null)
 			{
-				JSONObject jSONObject = new JSONObject();
-				jSONObject.AddField("eventList", jsonEvents);
-				bytes = Encoding.UTF8.GetBytes(jSONObject.ToString());
+				JSONObject jsonBatch = new JSONObject();
+				jsonBatch.AddField("eventList", jsonEvents);
+				bytes = Encoding.UTF8.GetBytes(jsonBatch.ToString());
 			}
 			GarnodorSettings settings = GarnodorSettings.Load();
 			string domainKey = Debug.isDebugBuild ? settings.DeltaDNADevKey : settings.DeltaDNALiveKey;
-			string userID = userId;
-			string url = apiEndpoint;
 			string version = "15";
-			// Bulk URL pattern: url/version/15/bulkevents/domainKey/userID.
-			string url2 = string.Concat(url, "/version/", version, "/bulkevents/", domainKey, "/", userID);
-			using (UnityWebRequest req = UnityWebRequest.Post(url2, "application/json"))
+			// Bulk URL pattern: apiEndpoint/version/15/bulkevents/domainKey/userId.
+			string url = string.Concat(apiEndpoint, "/version/", version, "/bulkevents/", domainKey, "/", userId);
+			using (UnityWebRequest req = UnityWebRequest.Post(url, "application/json"))
 			{
 				req.uploadHandler = new UploadHandlerRaw(bytes);
 				req.downloadHandler = new DownloadHandlerBuffer();
@@ -479,20 +474,20 @@ namespace Garnodor.Analytics
 				}
 				else if (req.result == UnityWebRequest.Result.ProtocolError)
 				{
-					string text = req.downloadHandler.text;
+					string response = req.downloadHandler.text;
 					long responseCode = req.responseCode;
 					if (responseCode == 401)
 					{
-						HandleRequestFailure(responseCode, text);
+						HandleRequestFailure(responseCode, response);
 					}
 					else if (responseCode >= 400 && responseCode < 500)
 					{
-						Debug.Log("DNA 4xx Error: " + text);
-						HandleRequestFailure(responseCode, text);
+						Debug.Log("DNA 4xx Error: " + response);
+						HandleRequestFailure(responseCode, response);
 					}
 					else if (responseCode >= 500)
 					{
-						HandleRequestFailure(responseCode, text);
+						HandleRequestFailure(responseCode, response);
 					}
 				}
 				else
@@ -518,18 +513,16 @@ namespace Garnodor.Analytics
 			isRequestRunning = false;
 			lock (syncLock)
 			{
-				JSONObject jSONObject = new JSONObject(response);
-				JSONObject jSONObject2 = jSONObject["responses"];
-				if (jSONObject2 != null)
+				JSONObject responses = new JSONObject(response)["responses"];
+				if (responses != null)
 				{
 					// Goes from the end so that RemoveAt does not shift indexes not yet visited;
 					// only entries with code "400" are removed.
-					for (int num = jSONObject2.Count - 1; num >= 0; num--)
+					for (int i = responses.Count - 1; i >= 0; i--)
 					{
-						string text = jSONObject2[num]["code"].str;
-						if (text == "400")
+						if (responses[i]["code"].str == "400")
 						{
-							eventLog.RemoveAt(num);
+							eventLog.RemoveAt(i);
 						}
 					}
 				}

@@ -44,11 +44,11 @@ namespace Garnodor.Analytics
 			char c = s[pos];
 			if (c == '{')
 			{
-				JSONObject jSONObject = new JSONObject();
+				JSONObject jsonObject = new JSONObject();
 				pos++;
 				if (TryConsume(s, ref pos, '}'))
 				{
-					return jSONObject;
+					return jsonObject;
 				}
 				do
 				{
@@ -62,33 +62,33 @@ namespace Garnodor.Analytics
 					{
 						throw Error("expected ':'", pos);
 					}
-					jSONObject.AddNode(key, ParseValue(s, ref pos));
+					jsonObject.AddNode(key, ParseValue(s, ref pos));
 				}
 				while (TryConsume(s, ref pos, ','));
 				if (!TryConsume(s, ref pos, '}'))
 				{
 					throw Error("expected ',' or '}'", pos);
 				}
-				return jSONObject;
+				return jsonObject;
 			}
 			if (c == '[')
 			{
-				JSONObject jSONObject = new JSONObject(JSONNodeType.Array, null);
+				JSONObject jsonArray = new JSONObject(JSONNodeType.Array, null);
 				pos++;
 				if (TryConsume(s, ref pos, ']'))
 				{
-					return jSONObject;
+					return jsonArray;
 				}
 				do
 				{
-					jSONObject.AddItem(ParseValue(s, ref pos));
+					jsonArray.AddItem(ParseValue(s, ref pos));
 				}
 				while (TryConsume(s, ref pos, ','));
 				if (!TryConsume(s, ref pos, ']'))
 				{
 					throw Error("expected ',' or ']'", pos);
 				}
-				return jSONObject;
+				return jsonArray;
 			}
 			if (c == '"')
 			{

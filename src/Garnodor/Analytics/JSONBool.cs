@@ -42,8 +42,8 @@ namespace Garnodor.Analytics
 			{
 				return m_Data == (bool)obj;
 			}
-			JSONBool jSONBool = obj as JSONBool;
-			return jSONBool != null && jSONBool.m_Data == m_Data;
+			JSONBool other = obj as JSONBool;
+			return other != null && other.m_Data == m_Data;
 		}
 
 		[Token(Token = "0x6000157")]

@@ -35,11 +35,11 @@ namespace Garnodor.Analytics
 		/// </summary>
 		public JSONObject(string text)
 		{
-			JSONObject jSONObject = (JSONObject)JSON.Parse(text);
-			type = jSONObject.type;
-			this.text = jSONObject.text;
-			list = jSONObject.list;
-			keys = jSONObject.keys;
+			JSONObject parsed = (JSONObject)JSON.Parse(text);
+			type = parsed.type;
+			this.text = parsed.text;
+			list = parsed.list;
+			keys = parsed.keys;
 		}
 
 		internal JSONObject(JSONNodeType aType, string aText)
@@ -78,8 +78,8 @@ namespace Garnodor.Analytics
 		{
 			get
 			{
-				int num = keys.IndexOf(key);
-				return (num < 0) ? null : (list[num] as JSONObject);
+				int index = keys.IndexOf(key);
+				return (index < 0) ? null : (list[index] as JSONObject);
 			}
 		}
 
