@@ -197,7 +197,7 @@ public class GarnodorAdManager : MonoBehaviour
         CheckConsent();
     }
 
-    private void OnInterstitialDisplayedEvent(string obj)
+    private void OnInterstitialDisplayedEvent(string adUnitId)
     {
         Analytics.LogAdDisplayed(AdType.INTERSTITIAL, interstitialSource);
         Analytics.LogAdStarted(AdType.INTERSTITIAL, interstitialSource);
@@ -212,7 +212,7 @@ public class GarnodorAdManager : MonoBehaviour
             LoadRewardedAd();
     }
 
-    private void OnInterstitialClickedEvent(string obj)
+    private void OnInterstitialClickedEvent(string adUnitId)
     {
         GarnodorSettings settings = GarnodorSettings.Load();
         IncrementAdjustEvent("ClickInterstitialEvents", IsIPhone ? settings.ClickInterstitialEventsiOS : settings.ClickInterstitialEventsAndroid);
@@ -234,26 +234,26 @@ public class GarnodorAdManager : MonoBehaviour
         }
     }
 
-    private void OnRewardedAdLoadedEvent(string obj)
+    private void OnRewardedAdLoadedEvent(string adUnitId)
     {
         isRewardedReady = true;
         OnRewardedVideoAvailableEvent?.Invoke(true);
     }
 
-    private void OnInterstitialLoadedEvent(string obj)
+    private void OnInterstitialLoadedEvent(string adUnitId)
     {
         if (DebugMode)
-            Debug.Log("Interstitial loaded: " + obj);
+            Debug.Log("Interstitial loaded: " + adUnitId);
     }
 
-    private void OnRewardedAdLoadFailedEvent(string arg1, int arg2)
+    private void OnRewardedAdLoadFailedEvent(string adUnitId, int errorCode)
     {
         isRewardedReady = false;
         OnRewardedVideoAvailableEvent?.Invoke(false);
         LoadRewardedAd();
     }
 
-    private void OnRewardedAdDisplayedEvent(string obj)
+    private void OnRewardedAdDisplayedEvent(string adUnitId)
     {
         isRewardedReady = false;
         Analytics.LogAdDisplayed(AdType.REWARDED, rewardedSource);
@@ -263,7 +263,7 @@ public class GarnodorAdManager : MonoBehaviour
         IncrementAdjustEvent("WatchRewardedEvents", IsIPhone ? settings.WatchRewardedEventsiOS : settings.WatchRewardedEventsAndroid);
     }
 
-    private void OnRewardedAdClickedEvent(string obj)
+    private void OnRewardedAdClickedEvent(string adUnitId)
     {
         GarnodorSettings settings = GarnodorSettings.Load();
         IncrementAdjustEvent("ClickRewardedEvents", IsIPhone ? settings.ClickRewardedEventsiOS : settings.ClickRewardedEventsAndroid);
