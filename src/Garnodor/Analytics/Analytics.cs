@@ -166,42 +166,40 @@ namespace Garnodor.Analytics
 
         private static void CollectAdvertisingIdentifier()
         {
+            UnityEngine.Application.AdvertisingIdentifierCallback callback =
+                    (
+                        (advertisingId, trackingEnabled, error) =>
+                        {
+                            // Callback may return a null ID. In this scenario just fallback and give control to analytics framework.
+                            AdvertisingIDReceived?.Invoke(advertisingId);
+
+                            foreach (GarnodorAnalytics logger in loggers)
+                            {
+                                logger.SetAdvertisingId(advertisingId);
+                            }
+
+                            switch (PlayerPrefs.GetInt("AnalyticsConsent"))
+                            {
+                                // Consent granted
+                                case 2:
+                                    settings.analyticsEnabled = true;
+                                    break;
+                                // Consent not granted
+                                case 1:
+                                    settings.analyticsEnabled = false;
+                                    break;
+                            }
+                        }
+                    );
+
             // Wait for the AdvertisingIdentifier to become available.
             if (string.IsNullOrEmpty(Application.advertisingIdentifier))
             {
-                UnityEngine.Application.AdvertisingIdentifierCallback callback =
-                        (
-                            (advertisingId, trackingEnabled, error) =>
-                            {
-                                // Callback may return a null ID. In this scenario just fallback and give control to analytics framework.
-                                AdvertisingIDReceived?.Invoke(advertisingId);
-
-                                foreach (GarnodorAnalytics logger in loggers)
-                                {
-                                    logger.SetAdvertisingId(advertisingId);
-                                }
-
-                                switch (PlayerPrefs.GetInt("AnalyticsConsent"))
-                                {
-                                    // Consent granted
-                                    case 2:
-                                        settings.analyticsEnabled = true;
-                                        break;
-                                    // Consent not granted
-                                    case 1:
-                                        settings.analyticsEnabled = false;
-                                        break;
-                                }
-                            }
-                        );
-
                 Application.RequestAdvertisingIdentifierAsync(callback);
             }
             else
             {
-                AdvertisingIDReceived?.Invoke(Application.advertisingIdentifier);
-                foreach (GarnodorAnalytics logger in loggers) logger.SetAdvertisingId(Application.advertisingIdentifier);
-                settings.analyticsEnabled = true;
+                callback(Application.advertisingIdentifier, true, null);
             }
         }
 
